@@ -4,10 +4,10 @@ using Fusion;
 public class NetworkBullet : NetworkBehaviour
 {
     [Networked, SerializeField]
-    private NetworkBool TargetPlayer { get; set; }
+    public NetworkBool TargetPlayer { get; set; }
 
     [Networked, SerializeField]
-    private float AttackDamage { get; set; }
+    public float AttackDamage { get; set; }
 
     public bool isRoll = false;
 

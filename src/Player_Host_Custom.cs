@@ -86,7 +86,7 @@ public class Player_Host_Custom : NetworkBehaviour
     // 닉네임
     [Networked]
     [SerializeField]
-    private NetworkString<_16> NickName { get; set; }
+    public NetworkString<_16> NickName { get; set; }
 
     // 이동 및 공격 monitoring 
     [Networked]
@@ -105,7 +105,7 @@ public class Player_Host_Custom : NetworkBehaviour
 
     [Networked]
     [SerializeField]
-    private NetworkBool TeamBool   { get; set; }  // true -> Red Team , false -> Blue Team
+    public NetworkBool TeamBool   { get; set; }  // true -> Red Team , false -> Blue Team
     [Networked]
     [SerializeField] 
     private NetworkBool isGrounded { get; set; }
@@ -117,10 +117,10 @@ public class Player_Host_Custom : NetworkBehaviour
     private NetworkBool isJump { get; set; } = false;
     [Networked]
     [SerializeField]
-    private NetworkBool isDead { get; set; } = false;
+    public NetworkBool isDead { get; set; } = false;
     [Networked]
     [SerializeField]
-    private NetworkBool isInvincible { get; set; } = false;
+    public NetworkBool isInvincible { get; set; } = false;
     [Networked]
     [SerializeField]
     private NetworkBool isDodge { get; set; } = false;
@@ -129,30 +129,30 @@ public class Player_Host_Custom : NetworkBehaviour
     private NetworkBool CanShoot { get; set; } = false;
     [Networked]
     [SerializeField]
-    private NetworkBool CanBuySkill { get; set; } = false;
+    public NetworkBool CanBuySkill { get; set; } = false;
     [Networked]
     [SerializeField]
-    private NetworkBool CanRerollSkill { get; set; } = false;
+    public NetworkBool CanRerollSkill { get; set; } = false;
     [Networked]
     [SerializeField]
     private NetworkBool FlipX { get; set; } = false;
     [Networked]
     [SerializeField]
-    private Color TeamColor { get; set; }
+    public Color TeamColor { get; set; }
 
     //player Stat
     [Networked]
     [SerializeField]
-    private float PlayerHp_Networked            { get; set; }
+    public float PlayerHp_Networked            { get; set; }
     [Networked]
     [SerializeField]
-    private float PlayerAttack_Networked        { get; set; }
+    public float PlayerAttack_Networked        { get; set; }
     [Networked]
     [SerializeField]
-    private float PlayerSpeed_Networked          { get; set; }
+    public float PlayerSpeed_Networked          { get; set; }
     [Networked]
     [SerializeField]
-    private int Money_Networked                 { get; set; }
+    public int Money_Networked                 { get; set; }
 
 
     [Networked]
