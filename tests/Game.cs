@@ -44,6 +44,16 @@ public abstract class Game : IDisposable
         }
     }
 
+    // Frames until another thread's message has arrived.
+    protected static void Until(Func<bool> condition)
+    {
+        for (int i = 0; i < 200 && !condition(); i++)
+        {
+            Thread.Sleep(5);
+            Engine.Step();
+        }
+    }
+
     protected static void Key(KeyCode key, float seconds = 0)
     {
         Engine.KeyDown(key);
@@ -56,6 +66,9 @@ public abstract class Game : IDisposable
         UnityEngine.Object.FindObjectsOfType<T>().First(c => c.gameObject.name == name);
 
     protected static bool Visible(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.gameObject.name == name);
+
+    protected static NetworkTile Tile(float x, float y) =>
+        UnityEngine.Object.FindObjectsOfType<NetworkTile>().Single(t => (Vector2)t.transform.position == new Vector2(x, y));
 
     protected static Player_Host_Custom[] Players => UnityEngine.Object.FindObjectsOfType<Player_Host_Custom>();
 
@@ -74,11 +87,7 @@ public abstract class Game : IDisposable
         runner.ProvideInput = provideInput;
         if (provideInput) go.AddComponent<InputManager>();
         Assert.True(runner.StartGame(new StartGameArgs { GameMode = GameMode.Client, SessionName = Room }).Result.Ok);
-        for (int i = 0; i < 100 && Players.Length < 2; i++)
-        {
-            Thread.Sleep(5);
-            Engine.Step();
-        }
+        Until(() => Players.Length == 2);
         return Players.Single(p => p.Object.InputAuthority == runner.LocalPlayer);
     }
 

@@ -6,9 +6,9 @@ using Xunit;
 public class MatchTests : Game
 {
     [Fact]
-    public void J9_TheTimerRunsDownToTheEndPanel()
+    public void J9_J10_TheTimerRunsDownToTheEndPanelWhoseRestartGoesBackToTitle()
     {
-        var (red, blue) = Match();
+        Match();
         Assert.Equal("04:59", UIManager.Instance.GameTimer.text);
         Find<NetworkChest>("Red_Chest").TeamScore = 30;
         Seconds(300);
@@ -18,5 +18,9 @@ public class MatchTests : Game
         Assert.Equal("RED TEAM : 30\nBLUE TEAM : 0", UIManager.Instance.ScoreComment_TMP.text);
         Assert.Equal("SFX9", AudioManager.Instance.GetComponent<AudioSource>().clip.name);
         Assert.Equal(0, Time.timeScale);
+        Do("click ReStartBtn");
+        Assert.True(Visible("TitlePanel"));
+        Assert.Equal(1, Time.timeScale);
+        Assert.Empty(NetworkRunner.Instances);
     }
 }
