@@ -54,6 +54,10 @@ public class PlayerTests : Game
         Assert.Equal(30, player.Money_Networked);
         Seconds(1);
         Assert.True(player.transform.position.y < 0);
+        Place(player, 6.5f);
+        var sound = player.audioSource_Player.lastOneShot;
+        Key(KeyCode.J);
+        Assert.Same(sound, player.audioSource_Player.lastOneShot);
     }
 
     [Fact]

@@ -26,11 +26,16 @@ public class RoomTests : Game
     static string Warning => UIManager.Instance.WarningComment_TMP.text;
 
     [Fact]
-    public void J2_AClientJoinsTheHostsRoomByName()
+    public void J2_AClientJoinsTheHostsRoomByNameAndItsKeysMoveItsPlayer()
     {
         Host();
-        Join();
+        var client = Join(provideInput: true);
         Assert.Equal(2, Players.Length);
+        float x = client.transform.position.x;
+        Engine.KeyDown(KeyCode.D);
+        Until(() => client.transform.position.x > x + 1);
+        Engine.KeyUp(KeyCode.D);
+        Assert.True(client.transform.position.x > x + 1);
     }
 
     [Fact]
