@@ -69,12 +69,13 @@ namespace UnityEngine
         {
             float dt = Time.deltaTime;
             var colliders = Colliders();
-            var solids = colliders.Where(c => !c.isTrigger && c.GetComponent<Rigidbody2D>() == null).ToList();
+            var bodies = colliders.ToDictionary(c => c, c => c.GetComponent<Rigidbody2D>());
+            var solids = colliders.Where(c => !c.isTrigger && bodies[c] == null).ToList();
             var newContacts = new HashSet<(Collider2D, Collider2D)>();
             var newTriggers = new HashSet<(Collider2D, Collider2D)>();
             foreach (var c in colliders)
             {
-                var body = c.GetComponent<Rigidbody2D>();
+                var body = bodies[c];
                 if (body == null) continue;
                 body.velocity += gravity * body.gravityScale * dt;
                 for (int axis = 0; axis < 2; axis++)
@@ -104,12 +105,11 @@ namespace UnityEngine
                     }
                 }
             }
-            foreach (var c in colliders.Where(c => c.GetComponent<Rigidbody2D>() != null))
+            foreach (var c in colliders.Where(c => bodies[c] != null))
             {
                 foreach (var o in colliders)
                 {
-                    bool otherBody = o.GetComponent<Rigidbody2D>() != null;
-                    if (o.gameObject != c.gameObject && (c.isTrigger || o.isTrigger) && !(otherBody && o.id < c.id) && Overlap(c, o))
+                    if (o.gameObject != c.gameObject && (c.isTrigger || o.isTrigger) && !(bodies[o] != null && o.id < c.id) && Overlap(c, o))
                     {
                         newTriggers.Add((c, o));
                     }
