@@ -23,14 +23,14 @@ namespace Fusion
         public OnChangedRenderAttribute(string methodName) { MethodName = methodName; }
     }
 
-    public enum RpcSources { StateAuthority, InputAuthority, All }
-    public enum RpcTargets { StateAuthority, InputAuthority, All }
+    public enum RpcSources { StateAuthority, InputAuthority }
+    public enum RpcTargets { StateAuthority, All }
     public enum RpcHostMode { SourceIsServer, SourceIsHostPlayer }
 
     public class RpcAttribute : Attribute
     {
         public RpcHostMode HostMode { get; set; }
-        public RpcAttribute(RpcSources sources = RpcSources.All, RpcTargets targets = RpcTargets.All) { }
+        public RpcAttribute(RpcSources sources, RpcTargets targets) { }
     }
 
     public struct RpcInfo
@@ -58,7 +58,6 @@ namespace Fusion
         public static bool operator !=(PlayerRef a, PlayerRef b) => a.PlayerId != b.PlayerId;
         public override bool Equals(object o) => o is PlayerRef p && p == this;
         public override int GetHashCode() => PlayerId;
-        public override string ToString() => $"[Player:{PlayerId}]";
     }
 
     public struct NetworkId
@@ -72,7 +71,6 @@ namespace Fusion
         NetworkBool(bool value) { this.value = value; }
         public static implicit operator bool(NetworkBool b) => b.value;
         public static implicit operator NetworkBool(bool b) => new(b);
-        public override string ToString() => value.ToString();
     }
 
     public struct _16 { }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's 2D physics (UnityEngine): axis-aligned boxes only. Each frame, before Update, bodies fall and
 // move by their velocity; a body stops against the solid colliders of objects without a body (OnCollisionEnter2D when
-// such a contact begins); trigger overlaps send OnTriggerEnter2D and OnTriggerExit2D. No rotation, friction, mass,
-// bounce or body-to-body blocking.
+// such a contact begins); a body standing on such a collider loses horizontal speed to Unity's default friction (0.4);
+// trigger overlaps send OnTriggerEnter2D and OnTriggerExit2D. No rotation, mass, bounce or body-to-body blocking.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,10 +11,9 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
         internal abstract Vector2 Size { get; }
-        internal Vector2 Min => (Vector2)transform.position + offset - Size / 2;
-        internal Vector2 Max => (Vector2)transform.position + offset + Size / 2;
+        internal Vector2 Min => (Vector2)transform.position - Size / 2;
+        internal Vector2 Max => (Vector2)transform.position + Size / 2;
     }
 
     public class BoxCollider2D : Collider2D
@@ -78,6 +77,7 @@ namespace UnityEngine
                 var body = bodies[c];
                 if (body == null) continue;
                 body.velocity += gravity * body.gravityScale * dt;
+                bool standing = false;
                 for (int axis = 0; axis < 2; axis++)
                 {
                     var p = body.position;
@@ -99,10 +99,16 @@ namespace UnityEngine
                         {
                             p.y += v > 0 ? s.Min.y - c.Max.y : s.Max.y - c.Min.y;
                             vel.y = 0;
+                            standing |= v <= 0;
                         }
                         body.position = p;
                         body.velocity = vel;
                     }
+                }
+                if (standing)
+                {
+                    float slowed = Math.Max(0, Math.Abs(body.velocity.x) - 0.4f * gravity.magnitude * body.gravityScale * dt);
+                    body.velocity = new Vector2(Math.Sign(body.velocity.x) * slowed, body.velocity.y);
                 }
             }
             foreach (var c in colliders.Where(c => bodies[c] != null))

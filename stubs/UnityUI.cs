@@ -69,11 +69,10 @@ namespace TMPro
     public class TMP_InputField : Behaviour
     {
         public string text = "";
-        public bool isFocused;
         public bool IsActive() => enabled && gameObject.activeInHierarchy;
         public void Select() { }
-        public void ActivateInputField() => isFocused = true;
-        public void DeactivateInputField() => isFocused = false;
+        public void ActivateInputField() { }
+        public void DeactivateInputField() { }
     }
 }
 
