@@ -25,19 +25,21 @@ public class CombatTests : Game
         Assert.False(Find<TMP_Text>("ShotCoolTimer_TMP").enabled);
     }
 
+    // In a hole at the map's left edge: ground to the right, prohibited ground to the left.
     [Theory]
-    [InlineData(false, false)]
-    [InlineData(true, true)]
-    public void J15_BulletsVanishOnGroundButBigBulletsGoThrough(bool bigBullet, bool through)
+    [InlineData(false, KeyCode.D, false)]
+    [InlineData(true, KeyCode.D, true)]
+    [InlineData(true, KeyCode.A, false)]
+    public void J15_BulletsVanishOnGroundButBigBulletsGoThroughAllButProhibitedGround(bool bigBullet, KeyCode turn, bool through)
     {
         var (red, _) = Match();
         red.Skill_4_On = bigBullet;
         Tile(6.5f, 0).gameObject.SetActive(false);
         Place(red, 6.5f, 0.2f);
+        Key(turn);
         Key(KeyCode.O);
         Seconds(0.3f);
-        Assert.Equal(through, Bullets.Any());
-        Assert.Equal(bigBullet, Bullets.Any(b => b.isBigBullet));
+        Assert.Equal(through, Bullets.Any(b => b.isBigBullet == bigBullet));
     }
 
     [Fact]
@@ -74,26 +76,34 @@ public class CombatTests : Game
         Assert.False(Find<TMP_Text>("DodgeCoolTimer_TMP").enabled);
     }
 
-    [Fact]
-    public void J17_J18_TheDeadDropACoinAndRespawnWithAThirdOfTheirMoney()
+    // The host's player, walking away from the other's shot, in the red or the blue team.
+    [Theory]
+    [InlineData(true, 6.5f)]
+    [InlineData(false, 30.5f)]
+    public void J17_J18_TheDeadStopDropACoinAndRespawnAtTheirBaseWithAThirdOfTheirMoney(bool red, float baseX)
     {
-        var (red, blue) = Match();
-        red.Money_Networked = 300;
-        Place(red, 12.5f);
-        Place(blue, 9.5f);
-        blue.TryShot();
-        Seconds(1.1f);
-        blue.TryShot();
-        Seconds(0.5f);
-        Assert.True(red.isDead);
+        var (player, other) = Match();
+        if (!red) (player.TeamColor, other.TeamColor) = (Color.blue, Color.red);
+        player.Money_Networked = 300;
+        player.PlayerMaxHp_Local = 150;
+        player.PlayerHp_Networked = 50;
+        Place(player, 12.5f);
+        Place(other, 9.5f);
+        Engine.KeyDown(KeyCode.D);
+        other.TryShot();
+        Seconds(1);
+        Engine.KeyUp(KeyCode.D);
+        Assert.True(player.isDead);
         var coin = Object.FindObjectsOfType<NetworkCoins>().Single();
-        Assert.Equal(12.5f, coin.transform.position.x, 1);
         Assert.True(Find<TMP_Text>("PlayerDeadTimer_TMP").enabled);
-        Seconds(6);
-        Assert.False(red.isDead);
-        Assert.Equal((6.5f, 100f, 100), (red.transform.position.x, red.PlayerHp_Networked, red.Money_Networked));
-        Place(blue, 12.5f);
-        Assert.Equal(400, blue.Money_Networked);
+        Seconds(2);
+        Assert.Equal(0, player.GetComponent<Rigidbody2D>().velocity.x);
+        Assert.InRange(player.transform.position.x - coin.transform.position.x, 1, 3);
+        Seconds(4);
+        Assert.False(player.isDead);
+        Assert.Equal((baseX, 150f, 100), (player.transform.position.x, player.PlayerHp_Networked, player.Money_Networked));
+        Place(other, coin.transform.position.x);
+        Assert.Equal(400, other.Money_Networked);
         Assert.Empty(Object.FindObjectsOfType<NetworkCoins>());
     }
 

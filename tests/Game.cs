@@ -79,10 +79,11 @@ public abstract class Game : IDisposable
         return Players.Single();
     }
 
-    // A second player joins through a client runner of the test's own.
+    // A second player joins through a client runner of the test's own, kept like another process's across scene loads.
     protected Player_Host_Custom Join(bool provideInput = false)
     {
         var go = new GameObject("ClientRunner");
+        UnityEngine.Object.DontDestroyOnLoad(go);
         var runner = go.AddComponent<NetworkRunner>();
         runner.ProvideInput = provideInput;
         if (provideInput) go.AddComponent<InputManager>();
@@ -107,10 +108,10 @@ public abstract class Game : IDisposable
         Frames(30);
     }
 
-    // Host in red, a client in blue, the match started and both at their bases.
-    protected (Player_Host_Custom red, Player_Host_Custom blue) Match()
+    // Host in red (hosted already, or now), a client in blue, the match started and both at their bases.
+    protected (Player_Host_Custom red, Player_Host_Custom blue) Match(Player_Host_Custom red = null)
     {
-        var red = Host();
+        red ??= Host();
         var blue = Join();
         blue.TeamColor = Color.blue;
         Frames(1);

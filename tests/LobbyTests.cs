@@ -11,11 +11,11 @@ public class LobbyTests : Game
     {
         Host();
         Assert.False(Visible("GameStart_Btn"));
-        Join();
+        Join().RPC_SetNickName("Bob");
         Assert.True(Visible("GameStart_Btn"));
         NetworkRunner.Instances.Single(r => r.IsClient).Shutdown();
         Until(() => Players.Length == 1);
-        Assert.EndsWith("님이 게임을 떠났습니다.", UIManager.Instance.Chat_Body.text);
+        Assert.Equal("Bob님이 게임을 떠났습니다.", UIManager.Instance.Chat_Body.text);
         Assert.False(Visible("GameStart_Btn"));
     }
 

@@ -63,7 +63,7 @@ public class PlayerTests : Game
     [Fact]
     public void J14_TilesHoldJewelsByChance()
     {
-        UnityEngine.Random.InitState(7);
+        UnityEngine.Random.InitState(1);
         Host();
         var tiles = Object.FindObjectsOfType<NetworkTile>();
         foreach (var tile in tiles)
@@ -73,6 +73,6 @@ public class PlayerTests : Game
             Assert.Equal(new[] { "RedJewel", "YellowJewel", "Ground" }[tile.Jewel_id], sprite);
         }
         Assert.InRange(tiles.Count(t => t.Jewel_id == 1), 1, tiles.Length / 4);
-        Assert.InRange(tiles.Count(t => t.Jewel_id == 0), 0, tiles.Length / 20);
+        Assert.InRange(tiles.Count(t => t.Jewel_id == 0), 1, tiles.Length / 20);
     }
 }

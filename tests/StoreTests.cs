@@ -27,18 +27,23 @@ public class StoreTests : Game
         player.Money_Networked = 350;
         Do("click Hp_Btn", "click Speed_Btn", "click Attack_Btn");
         Assert.Equal((150f, 150f, 5f, 75f, 50), (player.PlayerMaxHp_Local, player.PlayerHp_Networked, player.PlayerSpeed_Networked, player.PlayerAttack_Networked, player.Money_Networked));
-        Assert.Equal("200", UnityEngine.Object.FindObjectOfType<SkillStoreSystem>().Hp_Price_TMP.text);
-        Do("click Hp_Btn");
-        Assert.Equal((150f, 50), (player.PlayerMaxHp_Local, player.Money_Networked));
+        var store = player.GetComponent<SkillStoreSystem>();
+        Assert.Equal(("200", "200", "200"), (store.Hp_Price_TMP.text, store.Speed_Price_TMP.text, store.Attack_Price_TMP.text));
+        Do("click Hp_Btn", "click Speed_Btn", "click Attack_Btn");
+        Assert.Equal((150f, 5f, 75f, 50), (player.PlayerMaxHp_Local, player.PlayerSpeed_Networked, player.PlayerAttack_Networked, player.Money_Networked));
     }
 
     [Fact]
     public void J23_ARerolledSkillIsShownAndBought()
     {
-        var (red, _) = Match();
+        var red = Host();
         var store = red.GetComponent<SkillStoreSystem>();
         Seconds(1);
         Key(KeyCode.B);
+        Assert.True(Visible("Reroll_Btn"));
+        Do("click Reroll_Btn");
+        Assert.False(Visible("RandomSkillBuy_Btn"));
+        Match(red);
         Assert.True(Visible("Reroll_Btn"));
         Assert.Equal("100.0 %", store.Refresh_Count_TMP.text);
         Do("click Reroll_Btn");

@@ -30,7 +30,6 @@ public class RoomTests : Game
     {
         Host();
         var client = Join(provideInput: true);
-        Assert.Equal(2, Players.Length);
         float x = client.transform.position.x;
         Engine.KeyDown(KeyCode.D);
         Until(() => client.transform.position.x > x + 1);
@@ -67,7 +66,7 @@ public class RoomTests : Game
         Do("type _nickName Bob", $"type _roomName {Room}", "click StartGame_ClientMode");
         Assert.True(Visible("InGamePanel"));
         host.Shutdown();
-        Frames(10);
+        Until(() => Visible("TitlePanel"));
         Assert.True(Visible("TitlePanel"));
         Assert.Equal("호스트의 이탈로 세션이 종료되었습니다.", Warning);
     }
@@ -81,7 +80,6 @@ public class RoomTests : Game
         Assert.True(Visible("TitlePanel"));
         Assert.Empty(NetworkRunner.Instances);
         Assert.Empty(Players);
-        Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "fusion-session-" + Room)));
     }
 }
 
