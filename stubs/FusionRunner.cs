@@ -131,12 +131,15 @@ namespace Fusion
                 if (stream.ReadByte() != 1) return;
                 player = new PlayerRef(Interlocked.Increment(ref lastPlayer));
                 new BinaryWriter(stream).Write(player.PlayerId);
-                inbox.Enqueue(() => joined.Add(player));
+                inbox.Enqueue(() =>
+                {
+                    joined.Add(player);
+                    sent[player] = new Queue<byte[]>();
+                });
                 var reader = new BinaryReader(stream);
                 while (true)
                 {
                     var input = reader.ReadBytes(reader.ReadInt32());
-                    inbox.Enqueue(() => sent.TryAdd(player, new Queue<byte[]>()));
                     inbox.Enqueue(() => sent[player].Enqueue(input));
                 }
             }
