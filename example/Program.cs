@@ -68,16 +68,15 @@ public static class Program
             case "click" when Find<Toggle>(arg) is Toggle toggle:
                 toggle.isOn = !toggle.isOn;
                 break;
-            case "slide" when Find<Slider>(arg) is Slider slider:
-                slider.value = float.Parse(rest, CultureInfo.InvariantCulture);
+            case "slide" when Find<Slider>(arg) is Slider slider && float.TryParse(rest, CultureInfo.InvariantCulture, out float value):
+                slider.value = value;
                 break;
-            case "key" when Enum.TryParse(arg, true, out KeyCode key):
+            case "key" when Enum.TryParse(arg, true, out KeyCode key) && double.TryParse(rest == "" ? "0" : rest, CultureInfo.InvariantCulture, out double seconds):
                 Engine.KeyDown(key);
-                double seconds = rest == "" ? 0 : double.Parse(rest, CultureInfo.InvariantCulture);
                 releases[key] = Time.frameCount + Math.Max(1, (int)Math.Round(seconds * 60));
                 break;
-            case "wait":
-                return double.Parse(arg, CultureInfo.InvariantCulture);
+            case "wait" when double.TryParse(arg, CultureInfo.InvariantCulture, out double wait):
+                return wait;
             case "show":
                 Console.Write(Show.Screen());
                 break;

@@ -96,8 +96,8 @@ public class GameLogic : NetworkBehaviour, IPlayerJoined, IPlayerLeft
             foreach (var registeredPlayer in Players)
             {
                 Player_Host_Custom registeredScript = registeredPlayer.Value;
-                spawnedPlayer.NickName = registeredScript.NickName;
-                spawnedPlayer.TeamColor = registeredScript.TeamColor;
+                registeredScript.NickName = registeredScript.NickName;
+                registeredScript.TeamColor = registeredScript.TeamColor;
             }
 
             if (Players.Count >= 2)
@@ -196,8 +196,6 @@ public class GameLogic : NetworkBehaviour, IPlayerJoined, IPlayerLeft
     [Rpc(RpcSources.StateAuthority, RpcTargets.All)]
     public void RPC_PlayerLeft_Comment(NetworkString<_16> NickName)
     {
-        if(!HasStateAuthority) return;
-
         TMP_Text chatBox = UIManager.Instance.Chat_Body;
         chatBox.text = chatBox.text + NickName + "님이 게임을 떠났습니다.";
     }

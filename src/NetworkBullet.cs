@@ -22,14 +22,14 @@ public class NetworkBullet : NetworkBehaviour
     {
         if(collision.gameObject.CompareTag("ProhibitedGround"))
         {
-            Destroy(this.gameObject);
+            Runner.Despawn(Object);
         }
         if(collision.gameObject.CompareTag("Ground") == true)
         {
             if(isBigBullet)
                 return;
             
-            Destroy(this.gameObject);
+            Runner.Despawn(Object);
         }
     }
 }

@@ -8,13 +8,13 @@ public class NetworkCoins : NetworkBehaviour
 
     public void OnTriggerEnter2D(Collider2D collision)
     {
-        if(collision.gameObject.CompareTag("Player"))
+        if(Runner.IsServer && collision.gameObject.CompareTag("Player"))
         {
             Player_Host_Custom PHC = collision.gameObject.GetComponent<Player_Host_Custom>();
             if(!PHC.isDead)
             {
                 PHC.Money_Networked += Coins;
-                Destroy(this.gameObject);
+                Runner.Despawn(Object);
             }
         }
     }

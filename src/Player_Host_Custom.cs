@@ -718,7 +718,7 @@ public class Player_Host_Custom : NetworkBehaviour
             {
                 RPC_RequestBleeding();
             }
-            Destroy(collision.gameObject);
+            Runner.Despawn(collision.GetComponent<NetworkObject>());
         }
         else if (collision.gameObject.CompareTag("Chest"))
         {
@@ -732,7 +732,7 @@ public class Player_Host_Custom : NetworkBehaviour
         {
             audioSource_Player.PlayOneShot(AudioManager.Instance.player_SFX[13]);
             Money_Networked += 300;
-            Destroy(collision.gameObject);
+            Runner.Despawn(collision.GetComponent<NetworkObject>());
         }
 
         if (collision.gameObject.CompareTag("Red"))

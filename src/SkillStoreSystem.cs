@@ -132,7 +132,11 @@ public class SkillStoreSystem : NetworkBehaviour
     [Rpc(RpcSources.InputAuthority, RpcTargets.StateAuthority, HostMode = RpcHostMode.SourceIsHostPlayer)]
     public void RPC_RequireSetHp(int Hp_price)
     {
-        RPC_SetHpStat(Hp_price);
+        if (Hp_price == System.Convert.ToInt32(Hp_Price_TMP.text) && TargetPlayer.Money_Networked >= Hp_price)
+        {
+            Hp_Price_TMP.text = (Hp_price * 2).ToString();
+            RPC_SetHpStat(Hp_price);
+        }
     }
 
 
@@ -160,7 +164,11 @@ public class SkillStoreSystem : NetworkBehaviour
     [Rpc(RpcSources.InputAuthority, RpcTargets.StateAuthority, HostMode = RpcHostMode.SourceIsHostPlayer)]
     public void RPC_RequireSetSpeed(int Speed_price)
     {
-        RPC_SetSpeedStat(Speed_price);
+        if (Speed_price == System.Convert.ToInt32(Speed_Price_TMP.text) && TargetPlayer.Money_Networked >= Speed_price)
+        {
+            Speed_Price_TMP.text = (Speed_price * 2).ToString();
+            RPC_SetSpeedStat(Speed_price);
+        }
     }
 
 
@@ -186,7 +194,11 @@ public class SkillStoreSystem : NetworkBehaviour
     [Rpc(RpcSources.InputAuthority, RpcTargets.StateAuthority, HostMode = RpcHostMode.SourceIsHostPlayer)]
     public void RPC_RequireSetAttack(int Attack_price)
     {
-        RPC_SetAttackStat(Attack_price);
+        if (Attack_price == System.Convert.ToInt32(Attack_Price_TMP.text) && TargetPlayer.Money_Networked >= Attack_price)
+        {
+            Attack_Price_TMP.text = (Attack_price * 2).ToString();
+            RPC_SetAttackStat(Attack_price);
+        }
     }
 
 
@@ -317,7 +329,7 @@ public class SkillStoreSystem : NetworkBehaviour
     [Rpc(RpcSources.InputAuthority, RpcTargets.StateAuthority)]
     private void RPC_RequestThrowingStar()
     {
-        if (Object.HasStateAuthority)
+        if (Object.HasStateAuthority && TargetPlayer.Money_Networked >= 400)
             RPC_ThrowingStar();
     }
 
@@ -333,7 +345,7 @@ public class SkillStoreSystem : NetworkBehaviour
     [Rpc(RpcSources.InputAuthority, RpcTargets.StateAuthority)]
     private void RPC_RequestDiggingPower()
     {
-        if (Object.HasStateAuthority)
+        if (Object.HasStateAuthority && TargetPlayer.Money_Networked >= 400)
             RPC_DiggingPower();
     }
 
@@ -350,7 +362,7 @@ public class SkillStoreSystem : NetworkBehaviour
     [Rpc(RpcSources.InputAuthority, RpcTargets.StateAuthority)]
     private void RPC_RequestDodgePower()
     {
-        if (Object.HasStateAuthority)
+        if (Object.HasStateAuthority && TargetPlayer.Money_Networked >= 400)
             RPC_DodgePower();
     }
 
@@ -365,7 +377,7 @@ public class SkillStoreSystem : NetworkBehaviour
     [Rpc(RpcSources.InputAuthority, RpcTargets.StateAuthority)]
     private void RPC_RequestBulletPower()
     {
-        if (Object.HasStateAuthority)
+        if (Object.HasStateAuthority && TargetPlayer.Money_Networked >= 400)
             RPC_BulletPower();
     }
 
@@ -382,7 +394,7 @@ public class SkillStoreSystem : NetworkBehaviour
     [Rpc(RpcSources.InputAuthority, RpcTargets.StateAuthority)]
     private void RPC_RequestTank()
     {
-        if (Object.HasStateAuthority)
+        if (Object.HasStateAuthority && TargetPlayer.Money_Networked >= 400)
             RPC_Tank();
     }
 
@@ -398,7 +410,7 @@ public class SkillStoreSystem : NetworkBehaviour
     [Rpc(RpcSources.InputAuthority, RpcTargets.StateAuthority)]
     private void RPC_RequestLotMoney()
     {
-        if (Object.HasStateAuthority)
+        if (Object.HasStateAuthority && TargetPlayer.Money_Networked >= 400)
             RPC_LotMoney();
     }
 

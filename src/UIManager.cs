@@ -89,7 +89,7 @@ public class UIManager : MonoBehaviour
             OnOffSettingPanel();
         }
 
-        if (Input.GetKeyDown(KeyCode.B))
+        if (Input.GetKeyDown(KeyCode.B) && !Chat_InputField.enabled)
         {
             OnOffStorePanel();
         }

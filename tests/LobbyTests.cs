@@ -10,8 +10,11 @@ public class LobbyTests : Game
     public void J6_PlayersJoinAndLeave()
     {
         Host();
+        Key(KeyCode.D, 1.2f);
         Assert.False(Visible("GameStart_Btn"));
-        Join().RPC_SetNickName("Bob");
+        var bob = Join();
+        Assert.Equal((Color.red, ""), (bob.TeamColor, bob.NickName.ToString()));
+        bob.RPC_SetNickName("Bob");
         Assert.True(Visible("GameStart_Btn"));
         NetworkRunner.Instances.Single(r => r.IsClient).Shutdown();
         Until(() => Players.Length == 1);

@@ -16,6 +16,9 @@ public class StoreTests : Game
         Assert.False(Visible("Hp_Btn"));
         Key(KeyCode.B);
         Assert.False(Visible("StoreSystem"));
+        Key(KeyCode.Return);
+        Key(KeyCode.B);
+        Assert.False(Visible("StoreSystem"));
     }
 
     [Fact]
@@ -31,6 +34,16 @@ public class StoreTests : Game
         Assert.Equal(("200", "200", "200"), (store.Hp_Price_TMP.text, store.Speed_Price_TMP.text, store.Attack_Price_TMP.text));
         Do("click Hp_Btn", "click Speed_Btn", "click Attack_Btn");
         Assert.Equal((150f, 5f, 75f, 50), (player.PlayerMaxHp_Local, player.PlayerSpeed_Networked, player.PlayerAttack_Networked, player.Money_Networked));
+
+        // A client's requests on the host: its price must be the host's, and its money must cover it.
+        var client = Join();
+        var clientStore = client.GetComponent<SkillStoreSystem>();
+        client.Money_Networked = 150;
+        clientStore.RPC_RequireSetHp(-100);
+        clientStore.RPC_RequireSetSpeed(1);
+        clientStore.RPC_RequireSetHp(100);
+        clientStore.RPC_RequireSetAttack(100);
+        Assert.Equal((150f, 4f, 50f, 50, "200"), (client.PlayerMaxHp_Local, client.PlayerSpeed_Networked, client.PlayerAttack_Networked, client.Money_Networked, clientStore.Hp_Price_TMP.text));
     }
 
     [Fact]

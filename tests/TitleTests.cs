@@ -126,7 +126,7 @@ public class MenuTests : Game
         Assert.Equal("BGM0", music.clip.name);
         Assert.True(music.isPlaying);
         Key(KeyCode.Escape);
-        Do("click SoundPanelOnOff", "slide BGM_Slider 0.25");
+        Do("click SoundPanelOnOff", "slide BGM_Slider 0.25", "slide BGM_Slider loud", "key D long", "wait soon");
         Assert.Equal(0.25f, music.volume);
         var player = Host();
         Do("slide playeSFX_Slider 0.5");
