@@ -8,7 +8,7 @@ public class CombatTests : Game
     static NetworkBullet[] Bullets => Object.FindObjectsOfType<NetworkBullet>();
 
     [Fact]
-    public void J15_AnEnemyBulletHurtsAndOwnBulletsDoNot()
+    public void AnEnemyBulletHurtsAndOwnBulletsDoNot()
     {
         var (red, blue) = Match();
         Place(blue, 10.5f);
@@ -30,7 +30,7 @@ public class CombatTests : Game
     [InlineData(false, KeyCode.D, false)]
     [InlineData(true, KeyCode.D, true)]
     [InlineData(true, KeyCode.A, false)]
-    public void J15_BulletsVanishOnGroundButBigBulletsGoThroughAllButProhibitedGround(bool bigBullet, KeyCode turn, bool through)
+    public void BulletsVanishOnGroundButBigBulletsGoThroughAllButProhibitedGround(bool bigBullet, KeyCode turn, bool through)
     {
         var (red, _) = Match();
         red.Skill_4_On = bigBullet;
@@ -43,7 +43,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void J15_TheThrowingStarRolls()
+    public void TheThrowingStarRolls()
     {
         var (red, _) = Match();
         red.Skill_1_On = true;
@@ -54,7 +54,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void J16_DodgingLetsBulletsMissAndBlocksShots()
+    public void DodgingLetsBulletsMissAndBlocksShots()
     {
         var (red, blue) = Match();
         red.Skill_3_On = true;
@@ -80,7 +80,7 @@ public class CombatTests : Game
     [Theory]
     [InlineData(true, 6.5f)]
     [InlineData(false, 30.5f)]
-    public void J17_J18_TheDeadStopDropACoinAndRespawnAtTheirBaseWithAThirdOfTheirMoney(bool red, float baseX)
+    public void TheDeadStopDropACoinAndRespawnAtTheirBaseWithAThirdOfTheirMoney(bool red, float baseX)
     {
         var (player, other) = Match();
         if (!red) (player.TeamColor, other.TeamColor) = (Color.blue, Color.red);
@@ -108,7 +108,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void J19_TheOwnChestTakesMoneyAndTheEnemyChestIsRobbedOnce()
+    public void TheOwnChestTakesMoneyAndTheEnemyChestIsRobbedOnce()
     {
         var (red, blue) = Match();
         var redChest = Find<NetworkChest>("Red_Chest");

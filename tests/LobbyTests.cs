@@ -7,7 +7,7 @@ using Xunit;
 public class LobbyTests : Game
 {
     [Fact]
-    public void J6_PlayersJoinAndLeave()
+    public void PlayersJoinAndLeave()
     {
         Host();
         Key(KeyCode.D, 1.2f);
@@ -23,7 +23,7 @@ public class LobbyTests : Game
     }
 
     [Fact]
-    public void J7_WalkingIntoAZoneChoosesTheTeam()
+    public void WalkingIntoAZoneChoosesTheTeam()
     {
         var player = Host();
         Key(KeyCode.D, 1.2f);
@@ -35,7 +35,7 @@ public class LobbyTests : Game
     }
 
     [Fact]
-    public void J8_TheMatchStartsOnlyWithBothTeams()
+    public void TheMatchStartsOnlyWithBothTeams()
     {
         var red = Host();
         var blue = Join();
@@ -56,7 +56,7 @@ public class LobbyTests : Game
     }
 
     [Fact]
-    public void J20_ThePlayersInformationFollowsItsState()
+    public void ThePlayersInformationFollowsItsState()
     {
         var player = Host();
         player.Money_Networked = 30;
@@ -68,7 +68,7 @@ public class LobbyTests : Game
     }
 
     [Fact]
-    public void J24_ChatSendsEscapedMessagesAndHides()
+    public void ChatSendsEscapedMessagesAndHides()
     {
         Host();
         Key(KeyCode.Return);

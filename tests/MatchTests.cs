@@ -9,7 +9,7 @@ public class MatchTests : Game
     [InlineData(30, 0, "RED!")]
     [InlineData(0, 30, "BLUE!")]
     [InlineData(30, 30, "Draw!")]
-    public void J9_J10_TheTimerRunsDownToTheEndPanelWhoseRestartGoesBackToTitle(int red, int blue, string winner)
+    public void TheTimerRunsDownToTheEndPanelWhoseRestartGoesBackToTitle(int red, int blue, string winner)
     {
         Match();
         Assert.Equal("04:59", UIManager.Instance.GameTimer.text);

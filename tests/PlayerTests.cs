@@ -5,7 +5,7 @@ using Xunit;
 public class PlayerTests : Game
 {
     [Fact]
-    public void J11_MovingAndJumping()
+    public void MovingAndJumping()
     {
         var player = Host();
         Seconds(1);
@@ -28,7 +28,7 @@ public class PlayerTests : Game
     }
 
     [Fact]
-    public void J12_TheCameraFollowsTheLocalPlayer()
+    public void TheCameraFollowsTheLocalPlayer()
     {
         var player = Host();
         Key(KeyCode.D, 0.5f);
@@ -36,7 +36,7 @@ public class PlayerTests : Game
     }
 
     [Fact]
-    public void J13_DiggingWearsATileDownThenRemovesItForItsPrice()
+    public void DiggingWearsATileDownThenRemovesItForItsPrice()
     {
         var player = Host();
         var tile = Tile(10.5f, 0);
@@ -61,7 +61,7 @@ public class PlayerTests : Game
     }
 
     [Fact]
-    public void J14_TilesHoldJewelsByChance()
+    public void TilesHoldJewelsByChance()
     {
         UnityEngine.Random.InitState(1);
         Host();

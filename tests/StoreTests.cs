@@ -4,7 +4,7 @@ using Xunit;
 public class StoreTests : Game
 {
     [Fact]
-    public void J21_BOpensTheStoreAndTheStoreZoneShowsTheStatButtons()
+    public void BOpensTheStoreAndTheStoreZoneShowsTheStatButtons()
     {
         var player = Host();
         Key(KeyCode.B);
@@ -22,7 +22,7 @@ public class StoreTests : Game
     }
 
     [Fact]
-    public void J22_StatsCostTheShownPriceWhichThenDoubles()
+    public void StatsCostTheShownPriceWhichThenDoubles()
     {
         var player = Host();
         Key(KeyCode.B);
@@ -47,7 +47,7 @@ public class StoreTests : Game
     }
 
     [Fact]
-    public void J23_ARerolledSkillIsShownAndBought()
+    public void ARerolledSkillIsShownAndBought()
     {
         var red = Host();
         var store = red.GetComponent<SkillStoreSystem>();
@@ -71,7 +71,7 @@ public class StoreTests : Game
     }
 
     [Fact]
-    public void J23_EachSkillAppliesItsEffect()
+    public void EachSkillAppliesItsEffect()
     {
         var (red, _) = Match();
         var store = red.GetComponent<SkillStoreSystem>();

@@ -9,7 +9,7 @@ using Xunit;
 public class TitleTests : Game
 {
     [Fact]
-    public void J1_HostingShowsTheLobbyWithThePlayer()
+    public void HostingShowsTheLobbyWithThePlayer()
     {
         var player = Host("Alice");
         Assert.False(Visible("TitlePanel"));
@@ -26,7 +26,7 @@ public class RoomTests : Game
     static string Warning => UIManager.Instance.WarningComment_TMP.text;
 
     [Fact]
-    public void J2_AClientJoinsTheHostsRoomByNameAndItsKeysMoveItsPlayer()
+    public void AClientJoinsTheHostsRoomByNameAndItsKeysMoveItsPlayer()
     {
         Host();
         var client = Join(provideInput: true);
@@ -38,7 +38,7 @@ public class RoomTests : Game
     }
 
     [Fact]
-    public void J2_AnUnknownOrTakenNameIsRefused()
+    public void AnUnknownOrTakenNameIsRefused()
     {
         Do("type _nickName Bob", $"type _roomName {Room}", "click StartGame_ClientMode");
         Assert.Equal("세션을 찾을 수 없습니다.", Warning);
@@ -52,7 +52,7 @@ public class RoomTests : Game
     [Theory]
     [InlineData("StartGame_HostMode", "Alice", "")]
     [InlineData("StartGame_ClientMode", "", "room")]
-    public void J3_NickNameAndRoomNameAreRequired(string button, string nickName, string roomName)
+    public void NickNameAndRoomNameAreRequired(string button, string nickName, string roomName)
     {
         Do($"type _nickName {nickName}", $"type _roomName {roomName}", "click " + button);
         Assert.Equal("닉네임 & 방 이름을 넣어주세요!", Find<TMPro.TMP_Text>("_statusText").text);
@@ -60,7 +60,7 @@ public class RoomTests : Game
     }
 
     [Fact]
-    public void J4_WhenTheHostLeavesTheClientReturnsToTheTitle()
+    public void WhenTheHostLeavesTheClientReturnsToTheTitle()
     {
         var host = OtherHost();
         Do("type _nickName Bob", $"type _roomName {Room}", "click StartGame_ClientMode");
@@ -72,7 +72,7 @@ public class RoomTests : Game
     }
 
     [Fact]
-    public void J10_BackToTitleEndsTheSession()
+    public void BackToTitleEndsTheSession()
     {
         Host();
         Key(KeyCode.Escape);
@@ -86,7 +86,7 @@ public class RoomTests : Game
 public class MenuTests : Game
 {
     [Fact]
-    public void J5_ExitEndsTheProgramFromTitleAndSettings()
+    public void ExitEndsTheProgramFromTitleAndSettings()
     {
         int quits = 0;
         Action quit = () => quits++;
@@ -99,7 +99,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J25_SettingsOpenWithEscapeAndSetTheResolution()
+    public void SettingsOpenWithEscapeAndSetTheResolution()
     {
         Host();
         Key(KeyCode.Return);
@@ -120,7 +120,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J26_SoundSlidersAndMuteSetTheVolumes()
+    public void SoundSlidersAndMuteSetTheVolumes()
     {
         var music = AudioManager.Instance.GetComponent<AudioSource>();
         Assert.Equal("BGM0", music.clip.name);
@@ -138,7 +138,7 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void J27_TutorialPagesOpenTurnAndClose()
+    public void TutorialPagesOpenTurnAndClose()
     {
         Do("click OnTutorialPanel");
         Assert.True(Visible("Page1"));
