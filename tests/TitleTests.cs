@@ -55,7 +55,7 @@ public class RoomTests : Game
     public void NickNameAndRoomNameAreRequired(string button, string nickName, string roomName)
     {
         Do($"type _nickName {nickName}", $"type _roomName {roomName}", "click " + button);
-        Assert.Equal("닉네임 & 방 이름을 넣어주세요!", Find<TMPro.TMP_Text>("_statusText").text);
+        Assert.Equal("닉네임 & 방 이름을 넣어주세요!", Find<TMP_Text>("_statusText").text);
         Assert.Empty(NetworkRunner.Instances);
     }
 
