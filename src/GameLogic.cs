@@ -93,13 +93,6 @@ public class GameLogic : NetworkBehaviour, IPlayerJoined, IPlayerLeft
             ).GetComponent<Player_Host_Custom>();
             Players.Add(player, spawnedPlayer);
 
-            foreach (var registeredPlayer in Players)
-            {
-                Player_Host_Custom registeredScript = registeredPlayer.Value;
-                registeredScript.NickName = registeredScript.NickName;
-                registeredScript.TeamColor = registeredScript.TeamColor;
-            }
-
             if (Players.Count >= 2)
                 {
                     UM.GameStart_Obj.SetActive(true);
